@@ -1097,7 +1097,7 @@ namespace STMiddleBoxLabel
         #endregion
         private void Option_Click(object sender, RoutedEventArgs e)
         {
-            OptionForm of = new OptionForm(this);
+            InitForm of = new InitForm(this);
             of.ShowDialog();
         }
 
