@@ -346,7 +346,7 @@ namespace STMiddleBoxLabel
         }
         private bool CheckDuplicateQuavilorLotNo()
         {
-            int tryCounter = 1;
+            int tryCounter = 0;
             // At most two lookups: the current count and, if it was taken, the next one. A DB
             // error (-1) neither breaks nor increments, so the loop just retries.
             for (int i = 0; i < 2; i++)
@@ -374,9 +374,8 @@ namespace STMiddleBoxLabel
                     }
                 }
             }
-            // tryCounter starts at 1 and rises on each collision, so any collision, even one
-            // resolved by the increment, ends with false and the operator is told to use another
-            // number.
+            // tryCounter counts collisions: only when the next count is taken too does this end
+            // with false and the operator is told to use another number.
             if (tryCounter >= 2)
             {
                 txtNotify.Text = "The middle box packing count exists in DB, \r\nplease use a different number.";
@@ -392,7 +391,10 @@ namespace STMiddleBoxLabel
             string toPrnFilePath = Environment.CurrentDirectory + "\\toPrint.prn";
 
             //라벨파일 생성 - QR code 포함
-            MakeMiddleBoxPrn(toPrnFilePath);
+            if (MakeMiddleBoxPrn(toPrnFilePath) == false)
+            {
+                return;
+            }
             // bLocked is set here but never read in this class.
             bLocked = true;
             //프린트 now
