@@ -23,17 +23,18 @@ namespace STMiddleBoxLabel
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // int.Parse throws FormatException on empty or non-numeric text. A negative maximum
-            // passes this check; only zero is rejected.
-            if (int.Parse(txtIndexMin.Text) <= 0)
+            // Empty or non-numeric text is rejected like a value out of range.
+            int indexMin = 0;
+            int indexMax = 0;
+            if (int.TryParse(txtIndexMin.Text, out indexMin) == false || indexMin <= 0)
             {
                 BKMessageBox.ShowDialog("The minimum value must be greater than 0!");
                 return;
             }
 
-            if (int.Parse(txtIndexMax.Text) == 0)
+            if (int.TryParse(txtIndexMax.Text, out indexMax) == false || indexMax < indexMin)
             {
-                BKMessageBox.ShowDialog("The maximum value must not be zero!");
+                BKMessageBox.ShowDialog("The maximum value must not be less than the minimum!");
                 return;
             }
 
