@@ -34,14 +34,16 @@ namespace STMiddleBoxLabel
 
             SqlConnection _Connection = new SqlConnection();
             _Connection.ConnectionString = strConnection;
-            // A failed Open is ignored. The state check below then skips both queries, so the
-            // count box stays as it was and the detail box is set empty.
+            // A failed Open is logged and shown. The state check below then skips both queries, so
+            // the count box stays as it was and the detail box is set empty.
             try
             {
                 _Connection.Open();                
             }
-            catch (Exception)
+            catch (Exception E)
             {
+                Logger.Instance.Error("DB connecting error : " + E.Message);
+                BKMessageBox.ShowDialog("Failed to open DB!");
             }
 
             if (_Connection.State == System.Data.ConnectionState.Open)
@@ -92,6 +94,7 @@ namespace STMiddleBoxLabel
                     Logger.Instance.Error("DB execute error : " + E.Message);
                 }
 
+                _Connection.Close();
             }
 
             txtDetail.Text = SvrDetail;
