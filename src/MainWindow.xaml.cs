@@ -213,13 +213,10 @@ namespace STMiddleBoxLabel
                 txtNotify.Text = "";
                 SKU_1st = SKU;
                 txtSKU.Text = SKU_1st;
-                bIs1st = false;
                 //Quavilor LOT 만들기
                 MakeQuavilorLOT(ref QuavilorLot);
                 //Packing3에서 Quavilor Lot와 같은 것 중 Middle Box Serial Number 최대값 찾기
                 int tmpRetVal = GetCountPacking3_QuavilorLot(QuavilorLot);
-                // GetCountPacking3_QuavilorLot also returns 0 when the connection fails to open,
-                // so a DB outage here looks like an empty lot.
                 if (tmpRetVal == 0)
                 {
                     PackingCount = MiddleboxSNMin;
@@ -242,11 +239,12 @@ namespace STMiddleBoxLabel
                 //Quavilor LOT+Middle Box Serial Number로 DB 찾아보기
                 if (CheckDuplicateQuavilorLotNo() == false)
                 {
-                    // A rejected first scan clears the grid but leaves bIs1st false, so SKU_1st
-                    // and QuavilorLot stay fixed for the following scans.
+                    // A rejected first scan clears the grid and leaves bIs1st true, so the next
+                    // scan sets up the lot again.
                     ResetControls();
                     return;
                 }
+                bIs1st = false;
             }
             //첫 번째 스캔한 SKU와 다름 경고
             if (bIs1st == false && SKU != SKU_1st)
@@ -314,6 +312,8 @@ namespace STMiddleBoxLabel
             }
             catch (Exception)
             {
+                BkLogger.Logger.Instance.Error("DB connecting error : " + dbConf.IP);
+                ret = -1;
             }
 
             if (dbConn.State == ConnectionState.Open)
@@ -340,6 +340,10 @@ namespace STMiddleBoxLabel
                     BkLogger.Logger.Instance.Error("DB execute error : " + exe.Message);
                     ret = -1;
                 }
+                finally
+                {
+                    dbConn.Close();
+                }
             }
 
             return ret;
@@ -347,11 +351,12 @@ namespace STMiddleBoxLabel
         private bool CheckDuplicateQuavilorLotNo()
         {
             int tryCounter = 0;
+            int rVal = 0;
             // At most two lookups: the current count and, if it was taken, the next one. A DB
             // error (-1) neither breaks nor increments, so the loop just retries.
             for (int i = 0; i < 2; i++)
             {
-                int rVal = CheckExistQuavilorLotNo(PackingCount);
+                rVal = CheckExistQuavilorLotNo(PackingCount);
                 if (rVal == 0)
                 {
                     break;
@@ -373,6 +378,11 @@ namespace STMiddleBoxLabel
                         tryCounter++;
                     }
                 }
+            }
+            if (rVal == -1)
+            {
+                txtNotify.Text = "Failed to check the middle box packing count in DB.\r\nPlease check DB status.";
+                return false;
             }
             // tryCounter counts collisions: only when the next count is taken too does this end
             // with false and the operator is told to use another number.
@@ -408,6 +418,8 @@ namespace STMiddleBoxLabel
                 // a retry.
                 PackingCount++;
                 txtPackingCount.Text = PackingCount.ToString("D4");
+                // The next scan starts a new set, with the lot and count read again.
+                bIs1st = true;
             }
         }
 
@@ -463,12 +475,14 @@ namespace STMiddleBoxLabel
             string conn = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}", dbConf.IP, dbConf.UserID, dbConf.Pwd, "DB_S-Tracker");
 
             SqlConnection dbConn = new SqlConnection(conn);
+            SqlTransaction sqlTran = null;
 
             try
             {
                 // If Open fails the insert below still runs and throws on the closed connection,
                 // so the method returns false.
                 dbConn.Open();
+                sqlTran = dbConn.BeginTransaction();
             }
             catch (Exception)
             {
@@ -478,6 +492,7 @@ namespace STMiddleBoxLabel
             //Middle box packing tabel
             SqlCommand sqlCmd = new SqlCommand();
             sqlCmd.Connection = dbConn;
+            sqlCmd.Transaction = sqlTran;
 
             sqlCmd.CommandText = @"insert into Packing3(
                                                                     Packing3_Maker,
@@ -516,6 +531,7 @@ namespace STMiddleBoxLabel
             catch (Exception exe)
             {
                 BkLogger.Logger.Instance.Error("DB execute error : " + exe.Message);
+                dbConn.Close();
                 return false;
             }
             //Packing2 테이블에 Quavilor SN으로 이 라벨의 Quavilor LOT no 을 기록
@@ -525,6 +541,7 @@ namespace STMiddleBoxLabel
                 {
                     SqlCommand sqlCmd2 = new SqlCommand();
                     sqlCmd2.Connection = dbConn;
+                    sqlCmd2.Transaction = sqlTran;
                     sqlCmd2.CommandText = "update Packing2 set Packing2_spare2=@lotNo where Packing2_QUAVILOR_SN =@sn";
                     sqlCmd2.Parameters.AddWithValue("@lotNo", QuavilorLOTNo);
                     sqlCmd2.Parameters.AddWithValue("@sn", unitBoxSL);
@@ -532,6 +549,7 @@ namespace STMiddleBoxLabel
                     sqlCmd2.ExecuteNonQuery();
                 }
 
+                sqlTran.Commit();
                 result = true;
             }
             catch (Exception exe)
@@ -540,6 +558,7 @@ namespace STMiddleBoxLabel
             }
             finally
             {
+                // Close rolls back the Packing3 insert when an update failed before Commit.
                 dbConn.Close();
             }
 
@@ -817,6 +836,10 @@ namespace STMiddleBoxLabel
                 {
                     errorMsg = "This unit box is not registerd!";
                     BkLogger.Logger.Instance.Error("DB execute error : " + cmd.CommandText);
+                }
+                finally
+                {
+                    dbConn.Close();
                 }
             }
 
