@@ -69,9 +69,9 @@ namespace STMiddleBoxLabel
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             // Sends the same prn file from the current directory again and waits for a fresh scan.
-            string strMaterialprnFile = System.Environment.CurrentDirectory + "\\toPrint.prn";
+            string toPrnFilePath = System.Environment.CurrentDirectory + "\\toPrint.prn";
 
-            mainWindow.PrintPrn(strMaterialprnFile);
+            mainWindow.PrintPrn(toPrnFilePath);
 
             txtNotify.Text = "Please scan printed label.";
             txtReScanned.Text = "";

@@ -988,9 +988,9 @@ namespace STMiddleBoxLabel
             bool bResult = true;
             if (File.Exists(ConfigFile))
             {
-                XmlDocument confidDoc = new XmlDocument();
-                confidDoc.Load(ConfigFile);
-                XmlNode rootNode = confidDoc.SelectSingleNode("/Root");
+                XmlDocument configDoc = new XmlDocument();
+                configDoc.Load(ConfigFile);
+                XmlNode rootNode = configDoc.SelectSingleNode("/Root");
 
                 if (rootNode != null)
                 {
