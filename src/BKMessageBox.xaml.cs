@@ -86,13 +86,13 @@ namespace STMiddleBoxLabel
             switch (icon)
             {
                 case MessageBoxImage.Question:
-                    uriString = String.Format("/Resources/question_px256.png");
+                    uriString = "/Resources/question_px256.png";
                     break;
                 case MessageBoxImage.Information:
-                    uriString = String.Format("/Resources/info_px256.png");
+                    uriString = "/Resources/info_px256.png";
                     break;
                 case MessageBoxImage.Error:
-                    uriString = String.Format("/Resources/warning_px128.png");
+                    uriString = "/Resources/warning_px128.png";
                     break;
             }
 

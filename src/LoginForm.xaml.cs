@@ -62,8 +62,7 @@ namespace STMiddleBoxLabel
                 // throws.
                 ds.ReadXml(IDInfoFilePath);
 
-                DataTable dt = new DataTable();
-                dt = ds.Tables[0];
+                DataTable dt = ds.Tables[0];
 
                 // Single quotes are doubled to keep the filter literal intact, e.g. ab'c becomes
                 // 'ab''c'.
@@ -119,8 +118,7 @@ namespace STMiddleBoxLabel
                 DataSet ds = new DataSet();
                 ds.ReadXml(strPathFile);
 
-                DataTable dt = new DataTable();
-                dt = ds.Tables[0];
+                DataTable dt = ds.Tables[0];
 
                 DataRow[] dr = dt.Select("ID = '" + txtID.Text.Replace("'", "''") + "'");
                 if (dr.Count() <= 0)
